@@ -296,6 +296,8 @@ namespace DigitizerTestApp {
                     break;
             }
 
+            // The pressure is kept for every rotation, so that the eraser still draws white.
+            res.Pressure = dp.Pressure;
             return res;
         }
 

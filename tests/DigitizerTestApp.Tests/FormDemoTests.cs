@@ -57,6 +57,19 @@ namespace DigitizerTestApp.Tests {
         }
 
         [Fact]
+        public void EraserDrawsWhiteOnARotatedMonitor() {
+            FormDemo form = Show(1);
+            // On rotation 1 the sample (x, y) lands at (width - y, x) of the monitor.
+            Register(150, 100, 5, 150, 200, 5, 0, 0, 0, 150, 100, -5, 150, 150, -5);
+
+            Bitmap shot = TestScreen.RunDemo(form);
+
+            int width = Screen.AllScreens[0].Bounds.Width;
+            Assert.True(TestScreen.RedNear(shot, width - 175, 150));
+            Assert.False(TestScreen.RedNear(shot, width - 125, 150));
+        }
+
+        [Fact]
         public void OnlyTheCloseButtonEndsTheDemo() {
             FormDemo form = Show(0);
 
