@@ -324,6 +324,16 @@ namespace DigitizerTestApp {
         }
 
         /// <summary>
+        /// ESC clicks btClose as the CancelButton through the dialog-key step, but Mono's
+        /// DoEvents, which DemoLoop pumps, skips that step, so the key is taken here as well.
+        /// </summary>
+        private void doOnKeyDown(object sender, KeyEventArgs e) {
+            if (e.KeyCode == Keys.Escape) {
+                doOnCloseButtonClick(sender, e);
+            }
+        }
+
+        /// <summary>
         /// Результат демонстрации
         /// </summary>
         private string m_result = null;
@@ -419,6 +429,8 @@ namespace DigitizerTestApp {
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "DemoForm";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.doOnFormClose);
+            this.KeyPreview = true;
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.doOnKeyDown);
             this.pnPad.ResumeLayout(false);
             this.ResumeLayout(false);
             

@@ -47,15 +47,8 @@ namespace DigitizerTestApp {
             CalibrateEngine engine = new CalibrateEngine(Calibrate(width, height));
             FormDemo form = new FormDemo(new Rectangle(0, 0, width, height), mi);
             form.Show();
-            // Under Mono, Show does not activate the window, and the DoEvents that DemoLoop pumps
-            // skips the dialog-key step by which ESC clicks the CancelButton: both are done here.
+            // Under Mono, Show does not activate the window, so ESC would not reach it.
             form.Activate();
-            form.KeyPreview = true;
-            form.KeyDown += (sender, e) => {
-                if (e.KeyCode == Keys.Escape) {
-                    form.CancelButton.PerformClick();
-                }
-            };
 
             Thread reader = new Thread(() => {
                 using (Stream stream = File.OpenRead(path)) {
