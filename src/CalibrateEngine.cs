@@ -49,14 +49,14 @@ namespace DigitizerTestApp {
 
             // Если калибровочные коэффициенты заданы, вычисляем откалиброванные координаты
             if (m_frgKoeficients != null) {
-                // The 0.5 is added before Convert.ToInt32 rounds. With k0 = 1.5, k1 = 0, k2 = 0
-                // and X = 7, this gives Convert.ToInt32(11.0) = 11.
+                // Convert.ToInt32 rounds to the nearest integer. With k0 = 1.45, k1 = 0, k2 = 0
+                // and X = 7, this gives Convert.ToInt32(10.15) = 10.
                 result.CoordinateXcal = Convert.ToInt32(m_frgKoeficients[0] * result.CoordinateX +
                                                        m_frgKoeficients[1] * result.CoordinateY
-                                                       + (m_frgKoeficients[2] + 0.5));
+                                                       + m_frgKoeficients[2]);
                 result.CoordinateYcal = Convert.ToInt32(m_frgKoeficients[3] * result.CoordinateX +
                                                        m_frgKoeficients[4] * result.CoordinateY
-                                                       + (m_frgKoeficients[5] + 0.5));
+                                                       + m_frgKoeficients[5]);
             }
 
             return result;

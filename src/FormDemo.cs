@@ -189,7 +189,9 @@ namespace DigitizerTestApp {
                 // of the last drawn one, so the check below sees no change and draws no line. If
                 // no stroke is in progress, that copy is the invalid sentinel and the stroke stays
                 // ended.
-                g.FillEllipse(new SolidBrush(paint), x, y, STROKE, STROKE);
+                using (SolidBrush brush = new SolidBrush(paint)) {
+                    g.FillEllipse(brush, x, y, STROKE, STROKE);
+                }
             }
 
             // Если раше прорисовывали, то будем соединять участки линией
@@ -202,9 +204,12 @@ namespace DigitizerTestApp {
                     int _y = m_LastPainted.CoordY - STROKE / 2 - pnPad.Top - (this.Top - m_StartScreen.Bounds.Y);
                     Point p1 = new Point(_x, _y);
                     Point p2 = new Point(x, y);
-                    g.DrawLine(new Pen(paint, STROKE), p1, p2);
+                    using (Pen pen = new Pen(paint, STROKE)) {
+                        g.DrawLine(pen, p1, p2);
+                    }
                 }
             }
+            g.Dispose();
 
             // A copy is stored so m_LastPainted never shares an instance with another sample.
             m_LastPainted = point.Copy();
