@@ -38,8 +38,8 @@ namespace DigitizerTestApp {
             // Bits 1 and 2 of byte 1 give SideKeyPressed and RubberTouch. The packet needs at
             // least 10 bytes, or the indexing below throws.
             byte b1 = data[1];
-            result.SideKeyPressed = (b1 & (1 << 1)) > 0 ? true : false;
-            result.RubberTouch = (b1 & (1 << 2)) > 0 ? true : false;
+            result.SideKeyPressed = (b1 & (1 << 1)) > 0;
+            result.RubberTouch = (b1 & (1 << 2)) > 0;
 
             // X and Y are 24-bit little-endian values and pressure is 16-bit little-endian. Bytes
             // 0x10, 0x27, 0x00 at offsets 2 to 4 give X = 10000.
