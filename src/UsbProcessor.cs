@@ -22,9 +22,9 @@ namespace DigitizerTestApp {
     /// Константы планшета
     /// </summary>
     public sealed class CalibrateConst {
-        public const int CoordCoef = (int)(1 << 25);
-        public const int CoordOffset = (int)(1 << 13);
-        public const int PressCoef = (int)(1 << 17);
+        public const int CoordCoef = 1 << 25;
+        public const int CoordOffset = 1 << 13;
+        public const int PressCoef = 1 << 17;
         public const int XMax = 8000;
         public const int YMax = 6000;
         public const int PMax = 1024;
